@@ -93,7 +93,7 @@ namespace Calbevex.Personalization.Chip.Utility
         {
             // 0xEDB88320 is the bit-reversed form of the standard CRC-32 polynomial used with a
             // right-shifting table.
-            uint poly = (uint)0xEDB88320;
+            uint poly = 0xEDB88320;
             table = new uint[256];
             uint temp = 0;
             for (uint i = 0; i < table.Length; ++i)
@@ -121,8 +121,8 @@ namespace Calbevex.Personalization.Chip.Utility
             uint crc = 0xffffffff;
             for (int i = 0; i < bytes.Length; ++i)
             {
-                byte index = (byte)(((crc) & 0xff) ^ bytes[i]);
-                crc = (uint)((crc >> 8) ^ table[index]);
+                byte index = (byte)((crc & 0xff) ^ bytes[i]);
+                crc = (crc >> 8) ^ table[index];
             }
             return crc;
         }
@@ -170,7 +170,7 @@ namespace Calbevex.Personalization.Chip.Utility
             // }.
             if ((NumberChars % 2) != 0)
             {
-                throw new ChipPersoException(string.Format("Hex string to byte array error, odd number of bytes."));
+                throw new ChipPersoException("Hex string to byte array error, odd number of bytes.");
             }
             var bytes = new byte[NumberChars / 2];
             for (var i = 0; i < NumberChars; i += 2)

@@ -166,8 +166,8 @@ namespace Calbevex.Personalization.Chip.Utility
             hex = hex.Trim(' ');
 
             int NumberChars = hex.Length;
-            // Each byte needs two hex digits, so "ABC" is rejected while "0A1B" gives { 0x0A, 0x1B
-            // }.
+            // Each byte needs two hex digits, so "ABC" is rejected while "0A1B" gives
+            // { 0x0A, 0x1B }.
             if ((NumberChars % 2) != 0)
             {
                 throw new ChipPersoException("Hex string to byte array error, odd number of bytes.");
